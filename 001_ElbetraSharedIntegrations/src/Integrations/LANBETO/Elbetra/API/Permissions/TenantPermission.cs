@@ -1,0 +1,17 @@
+using System.Runtime.Serialization;
+using Newtonsoft.Json;
+using Elbetra.Shared.Util.Converters;
+
+namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Permissions;
+
+/// <summary>
+/// SafeEnumConverter is given None as its fallback, and None is the zero value.
+/// </summary>
+[JsonConverter(typeof(SafeEnumConverter), TenantPermission.None)]
+public enum TenantPermission
+{
+    [EnumMember(Value = "NONE")]       None,
+    [EnumMember(Value = "CUSTOMER")]   Customer,
+    [EnumMember(Value = "PERMISSION")] Permission,
+    [EnumMember(Value = "SETTING")]    Setting
+}

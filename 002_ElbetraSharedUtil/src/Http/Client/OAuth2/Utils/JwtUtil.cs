@@ -1,0 +1,37 @@
+using JWT;
+using JWT.Builder;
+using JWT.Serializers;
+using Elbetra.Shared.Util.Http.Client.OAuth2.DTO;
+
+namespace Elbetra.Shared.Util.Http.Client.OAuth2.Utils;
+
+/// <summary>
+/// Decodes tokens without verifying the signature, so the claims are only read.
+/// </summary>
+public static class JwtUtil {
+    /// <summary>
+    /// Returns false for null or empty and otherwise gives back JwtToken.IsExpired.
+    /// </summary>
+    public static bool IsValid(string? token) {
+        if(string.IsNullOrEmpty(token))
+            return false;
+        
+        var decodedString = DefaultBuilder().Decode<JwtToken>(token);
+        return decodedString.IsExpired();
+    }
+    
+    /// <summary>
+    /// Throws when the token is null or empty; the claim value is cast to T directly.
+    /// </summary>
+    public static T? GetClaim<T>(string? token, string claim) {
+        if (string.IsNullOrEmpty(token))
+            throw new Exception("Token is null or empty");
+        
+        var decodedString = DefaultBuilder().Decode<dynamic>(token);
+        return (T)decodedString[claim];
+    }
+
+    private static JwtBuilder DefaultBuilder() => JwtBuilder.Create()
+        .WithJsonSerializer(new JsonNetSerializer())
+        .WithVerifySignature(false);
+}
