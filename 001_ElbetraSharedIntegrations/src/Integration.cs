@@ -1,12 +1,11 @@
 using System.Collections.ObjectModel;
 using Newtonsoft.Json;
 using Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra;
-using Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.ContractIntegrationConfig;
-using Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.InvoiceIntegrationConfig;
 using Elbetra.Shared.Util.Attributes.StronglyTypedEnum;
 using Elbetra.Shared.Util.Extensions;
 using static Elbetra.Shared.Integrations.IntegrationPart;
-using static Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.Integration;
+using Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.Integration;
+using Elbetra.Shared.Integrations.Integrations.Other.InvoiceHistory;
 using static Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.Integration.IntegrationFeature;
 using static Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.Integration.IntegrationName;
 
@@ -51,15 +50,15 @@ public class Integration {
 
     // ReSharper disable InconsistentNaming
     public static Integration EAccounting { get; } = new(
-        Spiris,
+        IntegrationName.Eaccounting,
         "Spiris",
         $"{AzureLogosUrl}/logo-spiris.svg",
         null,
         true,
         false,
         IntegrationType.Unspecified,
-        nameof(EAccountingIntegration),
-        nameof(EAccountingApi),
+        "EAccountingIntegration",
+        "EAccountingApi",
         [
             "ea:api",
             "offline_access",
@@ -99,15 +98,15 @@ public class Integration {
     /// An empty scope list is passed here, as for every entry except EAccounting and Fortnox.
     /// </summary>
     public static Integration VismaNet { get; } = new(
-        VismaFinancials,
+        IntegrationName.VismaNet,
         "Visma Financials",
         $"{AzureLogosUrl}/logo-visma-financials.svg",
         null,
         true,
         false,
         IntegrationType.Unspecified,
-        nameof(VismaNetIntegration),
-        nameof(VismaNetApi),
+        "VismaNetIntegration",
+        "VismaNetApi",
         [],
         [
             ImportCurrencies,
@@ -161,8 +160,8 @@ public class Integration {
         true,
         false,
         IntegrationType.Unspecified,
-        nameof(FortnoxIntegration),
-        nameof(FortnoxApi),
+        "FortnoxIntegration",
+        "FortnoxApi",
         [
             "bookkeeping",
             "currency",
@@ -206,15 +205,15 @@ public class Integration {
     /// OnPrem is true here and false for every other entry.
     /// </summary>
     public static Integration VismaAdmin { get; } = new(
-        VismaAdministration,
+        IntegrationName.VismaAdmin,
         "Visma Administration",
         $"{AzureLogosUrl}/logo-visma-administration.svg",
         null,
         true,
         true,
         IntegrationType.Unspecified,
-        nameof(VismaAdminIntegration),
-        nameof(VismaAdminApi),
+        "VismaAdminIntegration",
+        "VismaAdminApi",
         [],
         [
             ImportAccounts,
@@ -243,15 +242,15 @@ public class Integration {
     /// Name and OnPrem, not by what is shown.
     /// </summary>
     public static Integration VismaAdminAbacus { get; } = new(
-        VismaAdminstrationAbacus,
+        IntegrationName.VismaAdminAbacus,
         "Visma Administration",
         $"{AzureLogosUrl}/logo-visma-administration.svg",
         null,
         true,
         false,
         IntegrationType.Unspecified,
-        nameof(VismaAdminAbacusIntegration),
-        nameof(VismaAdminAbacusApi),
+        "VismaAdminAbacusIntegration",
+        "VismaAdminAbacusApi",
         [],
         [
             ImportAccounts,
@@ -292,7 +291,7 @@ public class Integration {
         false,
         IntegrationType.Unspecified,
         null,
-        nameof(WinassistApi),
+        "WinassistApi",
         [],
         [
             ImportAccounts,
@@ -322,7 +321,7 @@ public class Integration {
         false,
         IntegrationType.InvoiceHistory,
         nameof(InvoiceHistoryIntegration),
-        nameof(MediusApaApi),
+        "MediusApaApi",
         [],
         [
             IntegrationPart.ImportInvoiceHistory
@@ -343,7 +342,7 @@ public class Integration {
         false,
         IntegrationType.InvoiceHistory,
         nameof(InvoiceHistoryIntegration),
-        nameof(RillionOneApi),
+        "RillionOneApi",
         [],
         [
             IntegrationPart.ImportInvoiceHistory
@@ -367,8 +366,8 @@ public class Integration {
         true,
         false,
         IntegrationType.NoIntegration,
-        nameof(AutoInvoiceIntegration),
-        nameof(AutoInvoiceApi),
+        "AutoInvoiceIntegration",
+        "AutoInvoiceApi",
         [],
         [
             ImportInvoices
@@ -386,8 +385,8 @@ public class Integration {
         true,
         false,
         IntegrationType.Contract,
-        nameof(SeveraIntegration),
-        nameof(SeveraApi),
+        "SeveraIntegration",
+        "SeveraApi",
         [],
         [
             ProjectData,
@@ -405,8 +404,8 @@ public class Integration {
         true,
         false,
         IntegrationType.Contract,
-        nameof(SpirisTidIntegration),
-        nameof(SpirisTidApi),
+        "SpirisTidIntegration",
+        "SpirisTidApi",
         [],
         [
             ProjectData,
@@ -424,8 +423,8 @@ public class Integration {
         true,
         false,
         IntegrationType.Contract,
-        nameof(OmnimodularIntegration),
-        nameof(OmnimodularApi),
+        "OmnimodularIntegration",
+        "OmnimodularApi",
         [],
         [
             UploadDocuments
@@ -515,8 +514,8 @@ public class Integration {
         List<IntegrationImportType>? invoiceImportOptions
     ) {
         Name = name;
-        DisplayName = displayName ?? throw new ArgumentException("Integration must have a display name", nameof(displayName));
-        LogoUrl = logoUrl ?? throw new ArgumentException("Integration must have a logo url", nameof(logoUrl));
+        DisplayName = displayName ?? throw new ArgumentException("Integration must have a display name", "displayName");
+        LogoUrl = logoUrl ?? throw new ArgumentException("Integration must have a logo url", "logoUrl");
         LogoUrlDark = logoUrlDark;
         Active = active;
         OnPrem = onPrem;
@@ -526,7 +525,7 @@ public class Integration {
         Scope = scope;
         // Every entry needs at least one part, which is why the invoice-history and contract
         // entries each list a single part even when they have no features.
-        if (parts.Count is <= 0) throw new ArgumentException("Integration must have at least one part", nameof(parts));
+        if (parts.Count is <= 0) throw new ArgumentException("Integration must have at least one part", "parts");
         Parts = parts!;
         Features = features;
         OptInFeatures = optInFeatures;
@@ -534,9 +533,9 @@ public class Integration {
 
         // The null-coalescing throws above reject only null. These checks also reject empty
         // strings, so an empty display name or logo url still fails construction.
-        if (string.IsNullOrEmpty(displayName)) throw new ArgumentException("Integration must have a display name", nameof(displayName));
-        if (string.IsNullOrEmpty(logoUrl)) throw new ArgumentException("Integration must have a logo url", nameof(logoUrl));
-        if (parts.Count == 0) throw new ArgumentException("Integration must have at least one part", nameof(parts));
+        if (string.IsNullOrEmpty(displayName)) throw new ArgumentException("Integration must have a display name", "displayName");
+        if (string.IsNullOrEmpty(logoUrl)) throw new ArgumentException("Integration must have a logo url", "logoUrl");
+        if (parts.Count == 0) throw new ArgumentException("Integration must have at least one part", "parts");
 
         // Registration is the last step, so an entry whose arguments fail validation throws before
         // it is added and never appears in All or Find.

@@ -101,7 +101,7 @@ public static class QuartzExtensions
         this IServiceCollection services,
         IConfiguration config)
     {
-        services.Configure<QuartzOptions>(_ => config.GetConfSection(AppConfig.Quartz));
+        services.Configure<QuartzOptions>(config.GetConfSection(AppConfig.Quartz));
         // On shutdown the host waits for running jobs to finish instead of interrupting them.
         services.AddQuartzHostedService(q => q.WaitForJobsToComplete = true);
     }
@@ -147,10 +147,10 @@ public static class QuartzExtensions
         this IJobExecutionContext context,
         IServiceProvider provider)
     {
-        // A client passed in the job data takes precedence; otherwise a new one is built from the
-        // service provider.
+        // A client passed in the job data takes precedence; otherwise the registered one is taken
+        // from the service provider.
         return context.MergedJobDataMap.TryGetValue(ElbetraClientKey, out var val)
             ? val as ElbetraClient ?? default!
-            : ActivatorUtilities.CreateInstance<ElbetraClient>(provider);
+            : provider.GetRequiredService<ElbetraClient>();
     }
 }

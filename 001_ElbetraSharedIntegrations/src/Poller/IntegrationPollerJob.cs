@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Elbetra.Shared.Configuration;
 using Elbetra.Shared.Integrations.DTO;
 using Elbetra.Shared.Integrations.DTO.Enums;
 using Elbetra.Shared.Integrations.Extensions;

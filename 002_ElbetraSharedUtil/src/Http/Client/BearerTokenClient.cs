@@ -9,6 +9,7 @@ using JWT;
 using Newtonsoft.Json;
 using Polly;
 using Polly.Retry;
+using Elbetra.Shared.Util.Common;
 using Elbetra.Shared.Util.Extensions;
 using Elbetra.Shared.Util.Http.Throttling;
 using Policy = Polly.Policy;
@@ -70,7 +71,7 @@ public abstract class BearerTokenClient
     public async Task<List<TResult>> GetJsonFetchAll<TResponse, TResult>
         ( UrlPath                               urlPath
         , Predicate<TResponse>                  hasNext
-        , Func<IFlurlRequest, (int, int), IFlurlRequest>  nextPage
+        , Func<IFlurlRequest, (int page, int pageSize), IFlurlRequest>  nextPage
         , Func<TResponse, List<TResult>>        responseConverter
         , Dictionary<string, string>?           headers       = null
         , int                                   size          = 100
@@ -229,6 +230,7 @@ public abstract class BearerTokenClient
                .SetQueryParam("expand", urlPath.Expands.IsEmpty() ? null : string.Join(",", urlPath.Expands))
                .WithTimeout(Timeout ?? TimeSpan.FromSeconds(100))
                .WithHeaders(headers)
+               .WithSettings(s => s.JsonSerializer = JsonUtil.DefaultSerializer())
                .WithOAuthBearerToken(accessToken);
 
         return request;

@@ -17,12 +17,12 @@ namespace Elbetra.Shared.Integrations.Integrations.Other.InvoiceHistory;
 /// Wraps the invoice-history source chosen in the configuration's properties and forwards calls to
 /// it, so the job can work against any source through one type.
 /// </summary>
-public abstract class InvoiceHistoryApiAdapter : IInvoiceHistoryApi
+public class InvoiceHistoryApiAdapter : IInvoiceHistoryApi
 {
     private readonly ElbetraClient _client;
     private readonly IServiceProvider _serviceProvider;
 
-    protected InvoiceHistoryApiAdapter(ElbetraClient client, IServiceProvider serviceProvider)
+    public InvoiceHistoryApiAdapter(ElbetraClient client, IServiceProvider serviceProvider)
     {
         _client = client;
         _serviceProvider = serviceProvider;

@@ -18,11 +18,11 @@ namespace Elbetra.Shared.Integrations.Integrations.Other.InvoiceHistory;
 /// Imports historical invoices and their attachments, but only once the organization's ERP register
 /// imports have all succeeded.
 /// </summary>
-public abstract class InvoiceHistoryIntegration : IntegrationJob<InvoiceHistoryApiAdapter>
+public class InvoiceHistoryIntegration : IntegrationJob<InvoiceHistoryApiAdapter>
 {
     private readonly ElbetraClient _client;
 
-    protected InvoiceHistoryIntegration(ILogger<IntegrationJob<InvoiceHistoryApiAdapter>> logger,
+    public InvoiceHistoryIntegration(ILogger<IntegrationJob<InvoiceHistoryApiAdapter>> logger,
         InvoiceHistoryApiAdapter api, ElbetraClient client) : base(logger, api)
     {
         _client = client;

@@ -3,6 +3,7 @@ using System.Security.Authentication;
 using AsyncKeyedLock;
 using Flurl;
 using Flurl.Http;
+using Elbetra.Shared.Util.Common;
 using Elbetra.Shared.Util.Extensions;
 using Elbetra.Shared.Util.Http.Client.OAuth2.Cache;
 using Elbetra.Shared.Util.Http.Client.OAuth2.Utils;
@@ -119,6 +120,7 @@ public class OAuth2Client : BearerTokenClient {
         tokenRequest.AddIfValueNotNull("client_secret", ClientSecret);
 
         return await HttpUtil.ExecuteWithRetryAsync(() => IssuerUrl
+            .WithSettings(s => s.JsonSerializer = JsonUtil.DefaultSerializer())
             .PostUrlEncodedAsync(tokenRequest)
             .ReceiveJson<OAuth2Token>());
     }
@@ -129,6 +131,7 @@ public class OAuth2Client : BearerTokenClient {
     /// </summary>
     private async Task<OAuth2Token?> IssueTokenBasicAuthHeader(Dictionary<string, object> tokenRequest) {
         return await HttpUtil.ExecuteWithRetryAsync(() => IssuerUrl
+            .WithSettings(s => s.JsonSerializer = JsonUtil.DefaultSerializer())
             .WithBasicAuth(ClientId, ClientSecret)
             .PostUrlEncodedAsync(tokenRequest)
             .ReceiveJson<OAuth2Token>());

@@ -68,7 +68,15 @@ public enum IntegrationType
     [EnumMember(Value = "INVOICE_HISTORY_IMPORT")]
     InvoiceHistoryImport = 3,
     [EnumMember(Value = "OTHER")]
-    Other = 4
+    Other = 4,
+    [EnumMember(Value = "UNSPECIFIED")]
+    Unspecified = 5,
+    [EnumMember(Value = "INVOICE_HISTORY")]
+    InvoiceHistory = 6,
+    [EnumMember(Value = "NO_INTEGRATION")]
+    NoIntegration = 7,
+    [EnumMember(Value = "CONTRACT")]
+    Contract = 8
 }
 
 /// <summary>

@@ -14,7 +14,7 @@ public static class PaginationUtil
      * The method iterates through the values and constructs pages of the specified size,
      * passing each page to the provided function along with pagination metadata.
      */
-    public static async Task PaginateAsync<T>(List<T> values, int limit, Func<IEnumerable<T>, Dictionary<string, string>, Task> func)
+    public static async Task PaginateAsync<T>(this List<T> values, int limit, Func<IEnumerable<T>, Dictionary<string, string>, Task> func)
     {
         var offset = 0; 
         var pageNumber = 1; 

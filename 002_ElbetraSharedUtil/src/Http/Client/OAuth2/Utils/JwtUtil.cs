@@ -32,6 +32,6 @@ public static class JwtUtil {
     }
 
     private static JwtBuilder DefaultBuilder() => JwtBuilder.Create()
-        .WithJsonSerializer(new JsonNetSerializer())
+        .WithSerializer(new JsonNetSerializer())
         .WithVerifySignature(false);
 }

@@ -13,6 +13,26 @@ using Elbetra.Shared.Util.Extensions;
 using Elbetra.Shared.Util.Extensions.Date;
 using Elbetra.Shared.Util.Http;
 using Elbetra.Shared.Util.Http.Client;
+using AccountDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.AccountDTO;
+using AccountingRuleDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.AccountingRuleDTO;
+using CurrencyDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.CurrencyDTO;
+using CustomerDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.CustomerDTO;
+using DeferralDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.DeferralDTO;
+using DimensionDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.DimensionDTO;
+using FeatureFlagDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.FeatureFlagDTO;
+using IntegrationConfigurationDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.IntegrationConfigurationDTO;
+using InventoryDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.InventoryDTO;
+using InvoiceDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.InvoiceDTO;
+using OrganizationDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.OrganizationDTO;
+using PageDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.PageDTO;
+using PeriodDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.PeriodDTO;
+using ProjectDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.ProjectDTO;
+using PurchaseOrderDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.PurchaseOrderDTO;
+using ReceiptDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.ReceiptDTO;
+using SupplierDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.SupplierDTO;
+using UomDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.UomDTO;
+using UserDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.UserDTO;
+using VatCodeDTO = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.VatCodeDTO;
 using Attachment = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.AttachmentDTO.Attachment;
 using Invoice = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.InvoiceDTO.Invoice;
 using Notification = Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.NotificationDTO.Notification;
@@ -430,12 +450,13 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             return await Client.PutJson(path, integrationConfig, settings: settings);
         }
 
-        public async Task<Invoice> Put(string organizationNumber, Invoice invoice, Dictionary<string, string> headers = null, JsonSerializerSettings settings = null, bool? dontRunJobParts = false, bool? createRegistry = false)
+        public async Task<Invoice> Put(string organizationNumber, Invoice invoice, Dictionary<string, string> headers = null, JsonSerializerSettings settings = null, bool? dontRunJobParts = false, bool? createRegistry = false, bool? extractAttachments = true)
         {
             var path = ApiPath
                 .AddPath("invoices")
                 .AddParam("dontRunJobParts", dontRunJobParts)
                 .AddParam("createRegistry", createRegistry)
+                .AddParam("extractAttachments", extractAttachments)
                 .AddParam("organizationNumber", organizationNumber);
 
             var result = await Client.PutJson(path, invoice, headers, settings);
@@ -446,7 +467,7 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             return savedInvoice;
         }
 
-        public async Task<Attachment> Post(string organizationNumber, string internalInvoiceNumber, Stream data, string name, string mimeType, bool? runJobParts = true)
+        public async Task<Attachment> Post(string organizationNumber, string internalInvoiceNumber, Stream data, string name, string mimeType, bool? runJobParts = true, bool? extractUrl = false)
         {
             // With no name given, a random GUID plus the extension for the MIME type is used, so
             // repeated uploads without names do not share a file name.
@@ -455,7 +476,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
                 .AddPath("attachments")
                 .AddParam("organizationNumber", organizationNumber)
                 .AddParam("internalInvoiceNumber", internalInvoiceNumber)
-                .AddParam("runJobParts", runJobParts);
+                .AddParam("runJobParts", runJobParts)
+                .AddParam("extractUrl", extractUrl);
 
             // The stream is sent as a multipart form field named "file".
             return await Client.PostFile<Attachment>(path, "file", data, name, mimeType);

@@ -80,7 +80,7 @@ public class JobFeedback
     [JsonProperty("skipDelta")] public bool? SkipDelta { get; set; }
 
     /// <summary>
-    /// Only an Ok status moves LastSuccessfulRun to startTime; otherwise the previous value is
+    /// Only a Success status moves LastSuccessfulRun to startTime; otherwise the previous value is
     /// kept. Override and skip-delta flags are always reset to false. Duration is in milliseconds,
     /// e.g. 1.5 s gives 1500.
     /// </summary>
@@ -88,7 +88,7 @@ public class JobFeedback
         new()
         {
             Status = status,
-            LastSuccessfulRun = status == JobStatus.Ok
+            LastSuccessfulRun = status == JobStatus.Success
                 ? startTime
                 : prevSuccessfulRun,
             Duration = sw.Elapsed.TotalMilliseconds,

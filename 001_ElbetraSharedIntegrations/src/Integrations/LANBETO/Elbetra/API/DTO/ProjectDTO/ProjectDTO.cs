@@ -60,9 +60,9 @@ public class ProjectTask : ExternalEntity
     public DateTime? EndDate { get; set; }
 
     /// <summary>
-    /// Typed as object, so its JSON shape is not fixed; NotNull only tells the compiler that reads
-    /// are non-null and does not stop a null being stored.
+    /// NotNull only tells the compiler that reads are non-null and does not stop a null being
+    /// stored.
     /// </summary>
     [JsonProperty("project")]
-    public object? Project { [return: NotNull] get; set; }
+    public Project? Project { [return: NotNull] get; set; }
 }

@@ -1,0 +1,6 @@
+namespace Elbetra.Shared.Util.Http.Client.OAuth2;
+
+public enum TokenType {
+    AccessToken,
+    RefreshToken
+}
