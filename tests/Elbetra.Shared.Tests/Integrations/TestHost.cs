@@ -69,7 +69,6 @@ public sealed class TestHost : IJobListener, IAsyncDisposable
         var services = new ServiceCollection();
         services.AddSingleton<IConfiguration>(config);
         services.AddLogging();
-        services.AddStronglyTypedEnums();
         services.AddApiElbetraClient<TestTokenCache>();
         services.AddDefaultQuartzService(config);
         services.AddQuartz(q => quartz?.Invoke(q, config));
@@ -99,16 +98,19 @@ public sealed class TestHost : IJobListener, IAsyncDisposable
     public async Task Run(IntegrationConfiguration config, params IntegrationPart[] parts)
     {
         var key = JobKey.Create(config.Organization.Name, config.Integration.EnumMember());
-        var completion = Completion(key);
+        var completion = Completion(key.ToString());
         var result = await Scheduler.ScheduleIntegrationJob(config, parts.Select(p => p.Key).ToList());
         Assert.Equal(Elbetra.Shared.Integrations.DTO.Enums.ResponseStatus.Success, result.Status);
         await Scheduler.Start();
         await completion.WaitAsync(TimeSpan.FromSeconds(20));
     }
 
-    public Task Completion(JobKey key)
+    /// <summary>
+    /// Completes when the job of that key, or of a trigger of that name, has run.
+    /// </summary>
+    public Task Completion(string key)
     {
-        lock (done) return (done[key.ToString()] = new TaskCompletionSource()).Task;
+        lock (done) return (done[key] = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously)).Task;
     }
 
     public Task JobToBeExecuted(IJobExecutionContext context, CancellationToken cancellationToken = default) => Task.CompletedTask;
@@ -118,7 +120,7 @@ public sealed class TestHost : IJobListener, IAsyncDisposable
     {
         lock (done)
         {
-            if (done.TryGetValue(context.JobDetail.Key.ToString(), out var tcs))
+            if (done.TryGetValue(context.JobDetail.Key.ToString(), out var tcs) || done.TryGetValue(context.Trigger.Key.Name, out tcs))
             {
                 if (jobException is null) tcs.TrySetResult();
                 else tcs.TrySetException(jobException);

@@ -57,7 +57,7 @@ public class RegistryMatch
                    && x.RegisterType == y.RegisterType
                    && x.RegisterExternalId == y.RegisterExternalId
                    && (x as RegistryRule)?.Relation == (y as RegistryRule)?.Relation
-                   && ValueEquals(x.Value, y.Value);
+                   && ValueEquals((object?)x.Value, (object?)y.Value);
         }
 
         public int GetHashCode(RegistryMatch obj)
@@ -67,7 +67,7 @@ public class RegistryMatch
             hash.Add(obj.RegisterType);
             hash.Add(obj.RegisterExternalId);
             hash.Add((obj as RegistryRule)?.Relation);
-            foreach (var item in AsList(obj.Value)) hash.Add(item);
+            foreach (var item in AsList((object?)obj.Value)) hash.Add(item);
             return hash.ToHashCode();
         }
 
