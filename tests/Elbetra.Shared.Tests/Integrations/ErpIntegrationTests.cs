@@ -98,7 +98,7 @@ public class ErpIntegrationTests
         var data = new ErpData
         {
             Invoices = [invoice],
-            Attachments = { ["att1"] = new AttachmentStreamMetaData { Id = "att1", Name = "a.pdf", MimeType = "application/pdf", File = new MemoryStream([1, 2]) } },
+            Attachments = { ["att1"] = new AttachmentStreamMetaData { Id = "att1", MimeType = "application/pdf", File = new MemoryStream([1, 2]) } },
         };
         await using var host = await Host(data);
 
@@ -109,6 +109,8 @@ public class ErpIntegrationTests
         var upload = http.Urls("/api/attachments").Single().Query;
         Assert.Contains("internalInvoiceNumber=IIN-1", upload);
         Assert.Contains("extractUrl=True", upload);
+        var file = ((Flurl.Http.Content.CapturedMultipartContent)http.CallLog.Single(c => c.Request.Url.Path.EndsWith("attachments")).HttpRequestMessage.Content!).Parts.Single();
+        Assert.EndsWith(".pdf", file.Headers.ContentDisposition!.FileName);
         Assert.Equal(["1", "invoiceField.attachments"], http.Sent(HttpMethod.Post, "/api/invoices/IIN-1/invoicelogs/CHANGED_SET_ADDED").Single().Values<string>());
         Assert.Equal(["IIN-1"], data.Voided);
         Assert.Equal(["att1"], data.Deleted);
