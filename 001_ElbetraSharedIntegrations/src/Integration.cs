@@ -514,8 +514,8 @@ public class Integration {
         List<IntegrationImportType>? invoiceImportOptions
     ) {
         Name = name;
-        DisplayName = displayName ?? throw new ArgumentException("Integration must have a display name", "displayName");
-        LogoUrl = logoUrl ?? throw new ArgumentException("Integration must have a logo url", "logoUrl");
+        DisplayName = displayName ?? throw new ArgumentException("Integration must have a display name", nameof(displayName));
+        LogoUrl = logoUrl ?? throw new ArgumentException("Integration must have a logo url", nameof(logoUrl));
         LogoUrlDark = logoUrlDark;
         Active = active;
         OnPrem = onPrem;
@@ -525,7 +525,7 @@ public class Integration {
         Scope = scope;
         // Every entry needs at least one part, which is why the invoice-history and contract
         // entries each list a single part even when they have no features.
-        if (parts.Count is <= 0) throw new ArgumentException("Integration must have at least one part", "parts");
+        if (parts.Count is <= 0) throw new ArgumentException("Integration must have at least one part", nameof(parts));
         Parts = parts!;
         Features = features;
         OptInFeatures = optInFeatures;
@@ -533,9 +533,9 @@ public class Integration {
 
         // The null-coalescing throws above reject only null. These checks also reject empty
         // strings, so an empty display name or logo url still fails construction.
-        if (string.IsNullOrEmpty(displayName)) throw new ArgumentException("Integration must have a display name", "displayName");
-        if (string.IsNullOrEmpty(logoUrl)) throw new ArgumentException("Integration must have a logo url", "logoUrl");
-        if (parts.Count == 0) throw new ArgumentException("Integration must have at least one part", "parts");
+        if (string.IsNullOrEmpty(displayName)) throw new ArgumentException("Integration must have a display name", nameof(displayName));
+        if (string.IsNullOrEmpty(logoUrl)) throw new ArgumentException("Integration must have a logo url", nameof(logoUrl));
+        if (parts.Count == 0) throw new ArgumentException("Integration must have at least one part", nameof(parts));
 
         // Registration is the last step, so an entry whose arguments fail validation throws before
         // it is added and never appears in All or Find.

@@ -65,6 +65,9 @@ public class Store
         }
     }
 
+    private List<JsonObject> Items(string organizationNumber, string resource) =>
+        resources.TryGetValue($"{organizationNumber}/{resource}", out var found) ? found : resources[$"{organizationNumber}/{resource}"] = [];
+
     public List<JsonObject> Resource(string organizationNumbers, string resource)
     {
         lock (this)
@@ -78,8 +81,7 @@ public class Store
     {
         lock (this)
         {
-            var list = resources.TryGetValue($"{organizationNumber}/{resource}", out var found) ? found : resources[$"{organizationNumber}/{resource}"] = [];
-            list.AddRange(items.Select(i => i!.DeepClone().AsObject()));
+            Items(organizationNumber, resource).AddRange(items.Select(i => i!.DeepClone().AsObject()));
             return items;
         }
     }
@@ -94,7 +96,7 @@ public class Store
             foreach (var item in body is JsonArray array ? array.Select(i => i!.AsObject()) : [body.AsObject()])
             {
                 var key = (item["externalId"] ?? item["registerExternalId"])?.ToString();
-                var list = resources.TryGetValue($"{organizationNumber}/{resource}", out var found) ? found : resources[$"{organizationNumber}/{resource}"] = [];
+                var list = Items(organizationNumber, resource);
                 list.RemoveAll(o => key is not null && (o["externalId"] ?? o["registerExternalId"])?.ToString() == key);
                 list.Add(item.DeepClone().AsObject());
             }
@@ -106,7 +108,7 @@ public class Store
     {
         lock (this)
         {
-            var existing = resources.GetValueOrDefault($"{organizationNumber}/invoices")?.Find(i => i["externalId"]?.ToString() == invoice["externalId"]?.ToString());
+            var existing = Items(organizationNumber, "invoices").Find(i => i["externalId"]?.ToString() == invoice["externalId"]?.ToString());
             invoice["id"] ??= existing?["id"]?.DeepClone() ?? Guid.NewGuid().ToString();
             invoice["internalInvoiceNumber"] ??= existing?["internalInvoiceNumber"]?.DeepClone() ?? $"IIN-{++invoiceNumber}";
             Save(organizationNumber, "invoices", invoice);
@@ -119,7 +121,7 @@ public class Store
         lock (this)
         {
             foreach (var manager in managers)
-            foreach (var project in resources.GetValueOrDefault($"{organizationNumber}/projects") ?? [])
+            foreach (var project in Items(organizationNumber, "projects"))
             {
                 if (project["externalId"]?.ToString() == manager?["externalId"]?.ToString() || project["code"]?.ToString() == manager?["projectCode"]?.ToString())
                     project["projectManagerEmail"] = manager?["userEmail"]?.DeepClone();

@@ -37,7 +37,7 @@ public static class FlurlExtensions
     public static string GetBearerToken(this IFlurlRequest source) =>
         source.Headers.TryGetFirst("Authorization", out var headerText) ? headerText.Replace("Bearer ", "") : string.Empty;
 
-    public static IFlurlRequest WithSerializerSettings(this IFlurlRequest source, JsonSerializerSettings settings)
+    public static IFlurlRequest WithSerializerSettings(this IFlurlRequest source, JsonSerializerSettings? settings = null)
     {
         source.Settings.JsonSerializer = JsonUtil.DefaultSerializer(settings);
 

@@ -9,7 +9,6 @@ using JWT;
 using Newtonsoft.Json;
 using Polly;
 using Polly.Retry;
-using Elbetra.Shared.Util.Common;
 using Elbetra.Shared.Util.Extensions;
 using Elbetra.Shared.Util.Http.Throttling;
 using Policy = Polly.Policy;
@@ -230,7 +229,6 @@ public abstract class BearerTokenClient
                .SetQueryParam("expand", urlPath.Expands.IsEmpty() ? null : string.Join(",", urlPath.Expands))
                .WithTimeout(Timeout ?? TimeSpan.FromSeconds(100))
                .WithHeaders(headers)
-               .WithSettings(s => s.JsonSerializer = JsonUtil.DefaultSerializer())
                .WithOAuthBearerToken(accessToken);
 
         return request;
@@ -296,8 +294,7 @@ public abstract class BearerTokenClient
                                                        if (ignoreLogging)
                                                            request.WithIgnoreLogging();
 
-                                                       if (settings is not null)
-                                                           request.WithSerializerSettings(settings);
+                                                       request.WithSerializerSettings(settings);
 
                                                        // Forces a fresh token only when the retried request
                                                        // would resend the token that just failed with 401.

@@ -3,7 +3,6 @@ using System.Security.Authentication;
 using AsyncKeyedLock;
 using Flurl;
 using Flurl.Http;
-using Elbetra.Shared.Util.Common;
 using Elbetra.Shared.Util.Extensions;
 using Elbetra.Shared.Util.Http.Client.OAuth2.Cache;
 using Elbetra.Shared.Util.Http.Client.OAuth2.Utils;
@@ -119,8 +118,8 @@ public class OAuth2Client : BearerTokenClient {
         tokenRequest.AddIfValueNotNull("client_id", ClientId);
         tokenRequest.AddIfValueNotNull("client_secret", ClientSecret);
 
-        return await HttpUtil.ExecuteWithRetryAsync(() => IssuerUrl
-            .WithSettings(s => s.JsonSerializer = JsonUtil.DefaultSerializer())
+        return await HttpUtil.ExecuteWithRetryAsync(() => new FlurlRequest(IssuerUrl)
+            .WithSerializerSettings()
             .PostUrlEncodedAsync(tokenRequest)
             .ReceiveJson<OAuth2Token>());
     }
@@ -131,8 +130,8 @@ public class OAuth2Client : BearerTokenClient {
     /// </summary>
     private async Task<OAuth2Token?> IssueTokenBasicAuthHeader(Dictionary<string, object> tokenRequest) {
         return await HttpUtil.ExecuteWithRetryAsync(() => IssuerUrl
-            .WithSettings(s => s.JsonSerializer = JsonUtil.DefaultSerializer())
             .WithBasicAuth(ClientId, ClientSecret)
+            .WithSerializerSettings()
             .PostUrlEncodedAsync(tokenRequest)
             .ReceiveJson<OAuth2Token>());
     }
