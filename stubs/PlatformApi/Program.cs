@@ -38,6 +38,11 @@ app.MapGet("/api/tokens/{key}", (string key) => store.Tokens.TryGetValue(key, ou
 app.MapPut("/api/tokens", (JsonObject token) => store.Tokens[token["keyword"]!.ToString()] = token);
 app.MapDelete("/api/tokens/{key}", (string key) => store.Tokens.Remove(key));
 
+app.MapGet("/api/users/findAll", (HttpRequest r) => store.Users(r.Query["authIds"].ToString()));
+app.MapGet("/api/users/{authId}", (string authId) => store.User(authId) is { } user ? Results.Json(user) : Results.NotFound());
+app.MapPost("/api/notifications/emit", (JsonObject notification) =>
+    store.Add(notification["orgNumber"]?.ToString() ?? "", "notifications", new JsonArray(notification)));
+
 app.MapGet("/api/invoices", (HttpRequest r) => Store.Page(store.Resource(r.Query["organizationNumbers"].ToString(), "invoices"), r));
 app.MapPut("/api/invoices", (HttpRequest r, JsonObject invoice) => store.SaveInvoice(r.Query["organizationNumber"].ToString(), invoice));
 app.MapPost("/api/invoices/receipts", (HttpRequest r, JsonArray receipts) =>

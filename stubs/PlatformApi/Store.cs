@@ -9,6 +9,7 @@ public class Store
 {
     private readonly JsonObject client;
     private readonly List<JsonObject> configurations;
+    private readonly List<JsonObject> users;
     private readonly Dictionary<string, List<JsonObject>> resources = [];
     private int invoiceNumber;
 
@@ -22,6 +23,7 @@ public class Store
         FeatureFlags = Objects(data["featureFlags"]);
         Organizations = Objects(data["organizations"]);
         configurations = Objects(data["integrationConfigurations"]);
+        users = Objects(data["users"]);
         foreach (var (org, byResource) in data["resources"]?.AsObject() ?? [])
         foreach (var (resource, items) in byResource!.AsObject())
             Add(org, resource, items!.AsArray());
@@ -30,6 +32,16 @@ public class Store
     private static List<JsonObject> Objects(JsonNode? array) => array?.AsArray().Select(n => n!.DeepClone().AsObject()).ToList() ?? [];
 
     public bool IsClient(string? id, string? secret) => id == client["id"]?.ToString() && secret == client["secret"]?.ToString();
+
+    private static string? AuthId(JsonObject user) => user["userDetails"]?["authId"]?.ToString();
+
+    public JsonObject? User(string authId) => users.Find(u => AuthId(u) == authId);
+
+    /// <summary>
+    /// The auth ids come comma-joined, as UrlPath.AddParam writes a set.
+    /// </summary>
+    public JsonArray Users(string authIds) =>
+        new([.. users.Where(u => authIds.Split(',').Contains(AuthId(u))).Select(u => u.DeepClone())]);
 
     private static string OrgNumber(JsonObject config) => config["organization"]?["orgNumber"]?.ToString() ?? "";
 

@@ -42,7 +42,7 @@ public static class QuartzExtensions
             var jobData = new JobDataMap
             {
                 [IntegrationConfigKey] = integrationConfig,
-                [JobPartsKey] = jobParts ?? new List<string>(),
+                [JobPartsKey] = jobParts?.ToList() ?? new List<string>(),
             };
 
             // Extra entries are applied last and overwrite the standard keys if they share a name.

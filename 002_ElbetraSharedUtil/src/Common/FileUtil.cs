@@ -42,7 +42,15 @@ public class FileUtil
 		// "2024-05-01_<guid>.zip", so repeated calls get distinct names.
 		string targetFile = Path.Combine(targetDir, fileName ?? $"{DateTimeOffset.Now:yyyy-MM-dd}_{Guid.NewGuid()}.zip");
 
-		System.IO.Compression.ZipFile.CreateFromDirectory(sourcePath, targetFile);
+		// With a filter, what Copy keeps is zipped from a temporary folder that is removed afterwards.
+		string zipSource = dirFilter is null ? sourcePath : Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+		if (dirFilter is not null)
+			Copy(sourcePath, zipSource, dirFilter);
+
+		System.IO.Compression.ZipFile.CreateFromDirectory(zipSource, targetFile);
+
+		if (dirFilter is not null)
+			DeleteDirectory(zipSource);
 
 		return targetFile;
 	}

@@ -99,7 +99,7 @@ public sealed class TestHost : IJobListener, IAsyncDisposable
     {
         var key = JobKey.Create(config.Organization.Name, config.Integration.EnumMember());
         var completion = Completion(key.ToString());
-        var result = await Scheduler.ScheduleIntegrationJob(config, parts.Select(p => p.Key).ToList());
+        var result = await Scheduler.ScheduleIntegrationJob(config, parts.Select(p => p.Key).ToHashSet());
         Assert.Equal(Elbetra.Shared.Integrations.DTO.Enums.ResponseStatus.Success, result.Status);
         await Scheduler.Start();
         await completion.WaitAsync(TimeSpan.FromSeconds(20));

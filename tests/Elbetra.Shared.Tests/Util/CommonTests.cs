@@ -144,6 +144,7 @@ public class CommonTests
         Directory.CreateDirectory(Path.Combine(source, "skip"));
         File.WriteAllText(Path.Combine(source, "a.txt"), "a");
         File.WriteAllText(Path.Combine(source, "keep", "b.txt"), "b");
+        File.WriteAllText(Path.Combine(source, "skip", "d.txt"), "d");
 
         var copy = Path.Combine(root, "copy");
         FileUtil.Copy(source, copy, dir => !dir.EndsWith("skip"));
@@ -152,6 +153,9 @@ public class CommonTests
 
         var zip = FileUtil.Zip(copy, Path.Combine(root, "zips"), "c.zip");
         Assert.True(File.Exists(zip));
+        var filtered = FileUtil.Zip(source, Path.Combine(root, "zips"), "f.zip", dir => Path.GetFileName(dir) != "skip");
+        using (var archive = System.IO.Compression.ZipFile.OpenRead(filtered))
+            Assert.Equal(["a.txt", "keep/b.txt"], archive.Entries.Select(e => e.FullName).Order());
 
         var target = Directory.CreateDirectory(Path.Combine(root, "target")).FullName;
         File.WriteAllText(Path.Combine(target, "a.txt"), "old");
