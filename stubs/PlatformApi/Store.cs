@@ -40,8 +40,11 @@ public class Store
     /// <summary>
     /// The auth ids come comma-joined, as UrlPath.AddParam writes a set.
     /// </summary>
-    public JsonArray Users(string authIds) =>
-        new([.. users.Where(u => authIds.Split(',').Contains(AuthId(u))).Select(u => u.DeepClone())]);
+    public JsonArray Users(string authIds)
+    {
+        var ids = authIds.Split(',');
+        return new([.. users.Where(u => ids.Contains(AuthId(u))).Select(u => u.DeepClone())]);
+    }
 
     private static string OrgNumber(JsonObject config) => config["organization"]?["orgNumber"]?.ToString() ?? "";
 
