@@ -6,8 +6,8 @@ namespace Elbetra.Shared.Util.Config;
 public class AppConfig
 {
 	/// <summary>
-	/// Every access to a static property below builds a new instance and appends it here, so the
-	/// list grows on each read and instances compare by reference, not by key.
+	/// Every access to a static property below builds a new instance; only the first one for each
+	/// key is kept here. Instances compare by reference, not by key.
 	/// </summary>
 	private static List<AppConfig> AppConfigs { get; } = [];
 
@@ -16,7 +16,8 @@ public class AppConfig
 	protected AppConfig(string key)
 	{
 		Key = key;
-		AppConfigs.Add(this);
+		lock (AppConfigs)
+			if (AppConfigs.All(c => c.Key != key)) AppConfigs.Add(this);
 	}
 	
 	/// <summary>

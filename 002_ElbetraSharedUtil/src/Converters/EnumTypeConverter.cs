@@ -9,11 +9,10 @@ public class EnumTypeConverter<T> : TypeConverter where T : struct, Enum
     public override bool CanConvertFrom(ITypeDescriptorContext? context, Type sourceType) => sourceType == typeof(string);
     public override object? ConvertFrom(ITypeDescriptorContext? context, CultureInfo? culture, object value)
     {
-        // The int branch is never reached through a TypeConverter that only claims strings, and it
-        // indexes GetValues by position, so it matches the value only when members run 0, 1, 2 in
-        // order.
+        // The int branch is never reached through a TypeConverter that only claims strings; it
+        // returns the member whose value is the int.
         if (value is int intValue && Enum.IsDefined(typeof(T), intValue))
-            return Enum.GetValues<T>().GetValue(intValue);
+            return Enum.ToObject(typeof(T), intValue);
 
         if (value is not string strValue || string.IsNullOrWhiteSpace(strValue))
             throw new ArgumentException($"Cannot convert from {value.GetType()} to {typeof(T)}.", nameof(value));

@@ -12,15 +12,16 @@ public static class EnumerableExtensions
     }
     
     /// <summary>
-    /// Removes and returns the first match. For value types a match equal to default is never
-    /// removed, and the method cannot tell "not found" from a default item.
+    /// Removes and returns the first match. When nothing matches, the list is left as it is and
+    /// default is returned, so for value types "not found" cannot be told from a default item.
     /// </summary>
     public static T? Pop<T>(this List<T> source, Predicate<T> predicate)
     {
-        var item = source.Find(predicate);
+        var index = source.FindIndex(predicate);
+        var item = index < 0 ? default : source[index];
         
-        if (item != null)
-            source.Remove(item);
+        if (index >= 0)
+            source.RemoveAt(index);
 
         return item;
     }

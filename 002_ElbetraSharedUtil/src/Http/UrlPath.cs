@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Elbetra.Shared.Util.Http;
@@ -62,12 +63,12 @@ public class UrlPath
     public UrlPath AddParam(string key, object value)
     {
         // Collections become one comma-joined value, e.g. [1, 2, 3] gives "1,2,3"; a string is not
-        // treated as a collection here because it is IEnumerable<char>, not IEnumerable<object>.
+        // treated as a collection here.
         // Setting by key means a repeated key overwrites the earlier value.
-        if (value is not IEnumerable<object> collection)
+        if (value is string || value is not IEnumerable collection)
             this.Query[key] = $"{value}";
         else
-            this.Query[key] = string.Join(",", collection);
+            this.Query[key] = string.Join(",", collection.Cast<object>());
         return this;
     }
 

@@ -2,9 +2,12 @@ using Elbetra.Shared.Integrations;
 using Elbetra.Shared.Integrations.Integrations.ERP;
 using Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.AccountingRuleDTO;
 using Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.DefaultAccountingDTO;
+using Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.IntegrationConfigurationDTO;
+using Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.InvoiceDTO;
 using Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.SupplierDTO;
 using Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.Integration;
 using Elbetra.Shared.Integrations.Integrations.Other.InvoiceHistory;
+using Newtonsoft.Json;
 
 namespace Elbetra.Shared.Tests.Integrations;
 
@@ -63,5 +66,19 @@ public class CatalogueTests
         Assert.Equal(["s1", "s2"], ((IEnumerable<string>)rules[0].TriggerMatches.Single().Value!).ToList());
         Assert.Equal(AccountingRelation.Blocked, rules[2].RegistryRules.Single().Relation);
         Assert.Throws<ArgumentException>(() => new RuleFactory().ToAccount(s => ("FORCED", "1")).CreateAccountingRules(suppliers));
+    }
+
+    [Fact]
+    public void TryGetProperty_IsFalseForANullValue()
+    {
+        const string json = "{\"properties\":{\"empty\":null,\"name\":\"x\"}}";
+        var supplier = JsonConvert.DeserializeObject<Supplier>(json)!;
+        var invoice = JsonConvert.DeserializeObject<Invoice>(json)!;
+        var config = JsonConvert.DeserializeObject<IntegrationConfiguration>(json)!;
+
+        Assert.True(supplier.TryGetProperty("name", out string? name) && name == "x");
+        Assert.False(supplier.TryGetProperty("empty", out string? _));
+        Assert.False(invoice.TryGetProperty("empty", out string? _));
+        Assert.False(config.TryGetProperty("empty", out string? _));
     }
 }

@@ -95,10 +95,15 @@ public class ErpIntegrationTests
         http.ForCallsTo("*/api/attachments").RespondWith("{\"id\":\"A1\"}");
         var invoice = new Invoice { ExternalId = "inv1" };
         invoice.AttachmentsMeta.Add(new AttachmentMetaData { Id = "att1" });
+        invoice.AttachmentsMeta.Add(new AttachmentMetaData { Id = "att2" });
         var data = new ErpData
         {
             Invoices = [invoice],
-            Attachments = { ["att1"] = new AttachmentStreamMetaData { Id = "att1", MimeType = "application/pdf", File = new MemoryStream([1, 2]) } },
+            Attachments =
+            {
+                ["att1"] = new AttachmentStreamMetaData { Id = "att1", MimeType = "application/pdf", File = new MemoryStream([1, 2]) },
+                ["att2"] = new AttachmentStreamMetaData { Id = "att2", MimeType = "application/pdf", File = null! },
+            },
         };
         await using var host = await Host(data);
 
@@ -111,7 +116,7 @@ public class ErpIntegrationTests
         Assert.Contains("extractUrl=True", upload);
         var file = ((Flurl.Http.Content.CapturedMultipartContent)http.CallLog.Single(c => c.Request.Url.Path.EndsWith("attachments")).HttpRequestMessage.Content!).Parts.Single();
         Assert.EndsWith(".pdf", file.Headers.ContentDisposition!.FileName);
-        Assert.Equal(["1", "invoiceField.attachments"], http.Sent(HttpMethod.Post, "/api/invoices/IIN-1/invoicelogs/CHANGED_SET_ADDED").Single().Values<string>());
+        Assert.Equal(["2", "invoiceField.attachments"], http.Sent(HttpMethod.Post, "/api/invoices/IIN-1/invoicelogs/CHANGED_SET_ADDED").Single().Values<string>());
         Assert.Equal(["IIN-1"], data.Voided);
         Assert.Equal(["att1"], data.Deleted);
     }
@@ -125,8 +130,10 @@ public class ErpIntegrationTests
             .RespondWith("{\"lastPage\":true,\"content\":[{\"externalId\":\"e2\",\"erpPrelBookingDate\":\"2024-01-02\"}]}");
         var data = new ErpData { Paid = [new InvoiceReceipt { InvoiceId = "paid1" }] };
         await using var host = await Host(data);
+        var config = TestHost.Config(IntegrationName.Eaccounting);
+        config.Organization.Settings = null;
 
-        await host.Run(TestHost.Config(IntegrationName.Eaccounting), IntegrationPart.ExportDefInvoices, IntegrationPart.CheckPaidStatus);
+        await host.Run(config, IntegrationPart.ExportDefInvoices, IntegrationPart.CheckPaidStatus);
 
         var pages = http.Urls("/api/invoices");
         Assert.Equal(2, pages.Count);

@@ -185,6 +185,16 @@ public class JobTests
             Assert.False((bool?)saved["active"]);
             Assert.Equal("SUCCESS", (string?)saved["partFeedbacks"]!["IMPORT_INVOICE_HISTORY"]!["status"]);
         }
+
+        data.Invoices.Add(new Invoice { ExternalId = "h3" });
+        using (var http = TestHost.Http())
+        {
+            await using var host = await Host();
+            http.ForCallsTo("*/api/integrationconfigurations/organizations*").RespondWith(ErpConfigs(JobStatus.Success));
+            await host.Run(HistoryConfig(), IntegrationPart.ImportInvoiceHistory);
+            Assert.Empty(http.Urls("/api/invoices"));
+            Assert.Equal("ERROR", (string?)http.Sent(HttpMethod.Put, "/api/integrationconfigurations").Single()["partFeedbacks"]!["IMPORT_INVOICE_HISTORY"]!["status"]);
+        }
     }
 
     [Fact]

@@ -103,11 +103,22 @@ public class CommonTests
     [Fact]
     public void UrlPath_GeneratesSegmentsParamsAndExpands()
     {
-        var path = UrlPath.Create("api", 1).AddPath("items").AddParam("ids", new object[] { 1, 2 }).AddParamIf(false, "no", "x").Expand("a", "b");
+        var path = UrlPath.Create("api", 1).AddPath("items").AddParam("ids", new object[] { 1, 2 }).AddParam("nums", new List<int> { 3, 4 })
+            .AddParamIf(false, "no", "x").Expand("a", "b");
 
-        Assert.Equal("api/1/items?ids=1,2&expand=a,b", path.GenerateUrlPath());
+        Assert.Equal("api/1/items?ids=1,2&nums=3,4&expand=a,b", path.GenerateUrlPath());
         Assert.True(path.TryGetQueryValue("ids", out var ids));
         Assert.Equal("1,2", ids);
+    }
+
+    [Fact]
+    public void Pop_RemovesAndReturnsOnlyAMatch()
+    {
+        var list = new List<int> { 0, 5, 7 };
+
+        Assert.Equal(7, list.Pop(i => i > 5));
+        Assert.Equal(0, list.Pop(i => i > 5));
+        Assert.Equal([0, 5], list);
     }
 
     [Fact]

@@ -184,13 +184,15 @@ public class OAuth2ClientTests
         var identifier = Guid.NewGuid().ToString();
         var refreshed = new List<string>();
 
-        var client = Builder(identifier).WithOnTokensRefreshedAsync(d => { refreshed.Add(d.Identifier); return Task.CompletedTask; }).Build();
-        await client.GetText(UrlPath.Create("ping"));
+        var client = Builder(identifier).WithDefaultHeaders(new() { ["X-Tenant"] = "default" })
+            .WithOnTokensRefreshedAsync(d => { refreshed.Add(d.Identifier); return Task.CompletedTask; }).Build();
+        await client.GetText(UrlPath.Create("ping"), new() { ["X-Tenant"] = "mine" });
         await Builder(identifier).Build().GetText(UrlPath.Create("ping"));
 
         http.ShouldHaveCalled("https://issuer.test/token").WithBasicAuth("id", "secret")
             .WithRequestBody("*grant_type=client_credentials*").WithRequestBody("*audience=aud*").Times(1);
         http.ShouldHaveCalled("https://api.test/ping").WithHeader("Authorization", "Bearer ey*").Times(2);
+        http.ShouldHaveCalled("https://api.test/ping").WithHeader("X-Tenant", "mine").Times(1);
         Assert.Equal([identifier], refreshed);
     }
 

@@ -190,6 +190,7 @@ public abstract class ErpIntegration<T>(ILogger<ErpIntegration<T>> logger, T api
                     // Each attachment is fetched separately from the accounting system, either as
                     // a URL to download or as a stream it already holds. When metaData matches
                     // neither case, data stays Stream.Null and name stays empty.
+                    var notSent = new HashSet<string>();
                     foreach (var attr in invoice.AttachmentsMeta) {
                         var metaData = await RetrieveAttachment(attr.Id);
                         var data = Stream.Null;
@@ -214,11 +215,12 @@ public abstract class ErpIntegration<T>(ILogger<ErpIntegration<T>> logger, T api
                                 metaData.Name ?? name,
                                 savedInvoice.InternalInvoiceNumber
                             );
+                            notSent.Add(attr.Id);
                             continue;
                         }
                         // A failed upload is logged and the loop moves on, so one bad attachment
-                        // does not stop the invoice or the remaining attachments. The stream is
-                        // disposed after the try either way.
+                        // does not stop the invoice or the remaining attachments; its source
+                        // attachment is kept. The stream is disposed after the try either way.
                         try {
                             await SendAttachment(
                                 orgNumber,
@@ -233,6 +235,7 @@ public abstract class ErpIntegration<T>(ILogger<ErpIntegration<T>> logger, T api
                                 "Failed to send attachment {Name} for invoice {InternalInvoiceNumber}",
                                 metaData.Name ?? name,
                                 savedInvoice.InternalInvoiceNumber);
+                            notSent.Add(attr.Id);
                         }
 
                         await data.DisposeAsync();
@@ -254,8 +257,10 @@ public abstract class ErpIntegration<T>(ILogger<ErpIntegration<T>> logger, T api
                     var _ = receipt;
 
                     // Source attachments are deleted only after the void step. If anything earlier
-                    // in this invoice throws, the attachments stay in place.
+                    // in this invoice throws, the attachments stay in place, and so does each one
+                    // that was not uploaded.
                     foreach (var attr in invoice.AttachmentsMeta) {
+                        if (notSent.Contains(attr.Id)) continue;
                         await DeleteAttachment(attr.Id);
                     }
                 }

@@ -290,7 +290,7 @@ public abstract class BearerTokenClient
                                                        // token has expired.
                                                        IFlurlRequest request = await BuildRequest(urlPath, headers);
 
-                                                       request.WithHeaders(DefaultHeaders);
+                                                       request.WithHeaders(DefaultHeaders).WithHeaders(headers);
                                                        if (ignoreLogging)
                                                            request.WithIgnoreLogging();
 

@@ -37,7 +37,7 @@ public class InvoiceHistoryIntegration : IntegrationJob<InvoiceHistoryApiAdapter
         ArgumentNullException.ThrowIfNull(ic.Organization.OrganizationNumber);
 
         // With no ERP set, the register check is skipped and the import starts straight away.
-        if (ic.Organization.Settings.Erp != null)
+        if (ic.Organization.Settings?.Erp != null)
         {
             List<IntegrationConfiguration> ics = await Client.GetIntegrationConfigByOrganization(orgNumber, $"integration:{ic.Organization.Settings.Erp}");
             if (!ics.TryGetFirst(out IntegrationConfiguration? orgErpIc))
@@ -156,6 +156,7 @@ public class InvoiceHistoryIntegration : IntegrationJob<InvoiceHistoryApiAdapter
             catch (Exception e)
             {
                 Logger.LogError(e, "Failed to import invoice history for organization {OrganizationNumber}", orgNumber);
+                throw;
             }
             finally
             {

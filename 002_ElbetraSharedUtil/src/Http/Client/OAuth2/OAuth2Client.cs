@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Diagnostics.CodeAnalysis;
 using System.Security.Authentication;
 using AsyncKeyedLock;
@@ -40,10 +41,10 @@ public class OAuth2Client : BearerTokenClient {
     /// <summary>
     /// Static, so every client with the same Identifier reads and writes the same token entry.
     /// </summary>
-    private static readonly Dictionary<string, OAuth2Token> tokenCache = new();
+    private static readonly ConcurrentDictionary<string, OAuth2Token> tokenCache = new();
     private static readonly AsyncKeyedLocker<string> locker = new();
 
-    public void RemoveTokenCache() => tokenCache.Remove(Identifier);
+    public void RemoveTokenCache() => tokenCache.TryRemove(Identifier, out _);
     internal void CacheTokenInMemory(OAuth2Token token) => tokenCache[Identifier] = token;
 
     /// <summary>

@@ -28,10 +28,10 @@ public class JwtToken {
     public long? Exp { get; set; }
 
     /// <summary>
-    /// True only when exp lies more than five minutes after now, e.g. exp = now + 240 s gives
-    /// false; a missing exp also gives false.
+    /// True unless exp lies more than five minutes after now, e.g. exp = now + 240 s gives
+    /// true; a missing exp also gives true.
     /// </summary>
     public bool IsExpired() {
-        return DateTimeOffset.UtcNow.AddMinutes(5).ToUnixTimeSeconds() < Exp;
+        return !(DateTimeOffset.UtcNow.AddMinutes(5).ToUnixTimeSeconds() < Exp);
     }
 }

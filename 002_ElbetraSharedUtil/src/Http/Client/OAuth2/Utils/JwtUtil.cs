@@ -10,14 +10,14 @@ namespace Elbetra.Shared.Util.Http.Client.OAuth2.Utils;
 /// </summary>
 public static class JwtUtil {
     /// <summary>
-    /// Returns false for null or empty and otherwise gives back JwtToken.IsExpired.
+    /// Returns false for null or empty and otherwise whether the token is not expired.
     /// </summary>
     public static bool IsValid(string? token) {
         if(string.IsNullOrEmpty(token))
             return false;
         
         var decodedString = DefaultBuilder().Decode<JwtToken>(token);
-        return decodedString.IsExpired();
+        return !decodedString.IsExpired();
     }
     
     /// <summary>

@@ -4,12 +4,12 @@ namespace Elbetra.Shared.Util.Http.Client.OAuth2.Utils;
 
 public static class OAuth2Util {
     /// <summary>
-    /// Only redirect_uri is URL-encoded; grant type and code go into the body as given.
+    /// Code and redirect_uri are URL-encoded; the grant type goes into the body as given.
     /// </summary>
     public static string GetTokenExchangeBody(GrantType grantType, string code, string redirectUri) {
         return string.Join("&",
             $"grant_type={grantType.Value}",
-            $"code={code}",
+            $"code={HttpUtility.UrlEncode(code)}",
             $"redirect_uri={HttpUtility.UrlEncode(redirectUri)}");
     }
     

@@ -30,8 +30,8 @@ public class IntegrationConfiguration : BaseEntity
 
     public T? GetProperty<T>(string key) => Properties.Get<T>(key);
     /// <summary>
-    /// Returns true when the key exists even if its value is null, with default as the value. A
-    /// failed conversion returns false.
+    /// Returns true when the key exists with a value that is not null. A failed conversion returns
+    /// false.
     /// </summary>
     public bool TryGetProperty<T>(string key, [NotNullWhen(true)] out T? value)
     {
@@ -51,7 +51,7 @@ public class IntegrationConfiguration : BaseEntity
             return false;
         }
 
-        return hasKey;
+        return hasKey && value != null;
     }
 
     public void SetProperty(string key, object? value)

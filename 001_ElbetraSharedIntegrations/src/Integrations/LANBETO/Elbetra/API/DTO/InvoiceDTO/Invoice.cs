@@ -77,8 +77,7 @@ public class Invoice : ExternalEntity, ITagHolder
     [JsonIgnore] public List<AttachmentMetaData> AttachmentsMeta { get; } = [];
 
     /// <summary>
-    /// Returns true when the key exists and conversion succeeds, even if the stored value is null;
-    /// then value is default despite the NotNullWhen contract.
+    /// Returns true when the key exists, the stored value is not null and conversion succeeds.
     /// </summary>
     public bool TryGetProperty<T>(string key, [NotNullWhen(true)] out T? value)
     {
@@ -101,6 +100,6 @@ public class Invoice : ExternalEntity, ITagHolder
             return false;
         }
 
-        return hasKey;
+        return hasKey && value != null;
     }
 }

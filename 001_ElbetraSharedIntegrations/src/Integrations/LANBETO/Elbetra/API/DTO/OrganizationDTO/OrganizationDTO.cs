@@ -55,15 +55,12 @@ public class Organization : ExternalEntity
     [JsonProperty("supplierPrelCostAccount")]
     public AccountDTO.Account? PrelCostAccount { get; set; }
 
-    /// <summary>
-    /// IsFeatureEnabled reads through this property with no null check, so it throws when
-    /// "settings" was absent.
-    /// </summary>
     [JsonProperty("settings")]
     public GeneralSettings? Settings { [return: NotNull] get; set; }
 
     /// <summary>
-    /// True only when the feature appears in Settings.IntegrationFeatures.
+    /// True only when the feature appears in Settings.IntegrationFeatures; false when "settings" was
+    /// absent.
     /// </summary>
-    public bool IsFeatureEnabled(IntegrationFeature feature) => Settings.IntegrationFeatures.Contains(feature);
+    public bool IsFeatureEnabled(IntegrationFeature feature) => Settings?.IntegrationFeatures.Contains(feature) == true;
 }

@@ -44,7 +44,7 @@ public class Supplier : ExternalEntity
     [JsonProperty("erpTags")] public List<global::Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.TagDTO.Tag>? ErpTags { get; set; }
     
     /// <summary>
-    /// Returns false when the key is missing or the stored value cannot be converted to T.
+    /// Returns false when the key is missing, its value is null or it cannot be converted to T.
     /// </summary>
     public bool TryGetProperty<T>(string key, [NotNullWhen(true)] out T value)
     {
@@ -71,7 +71,7 @@ public class Supplier : ExternalEntity
             return false;
         }
         
-        return tryGetValue;
+        return tryGetValue && value != null;
     }
 
     [JsonProperty("properties")]
