@@ -177,7 +177,7 @@ public class InvoiceHistoryIntegration : IntegrationJob<InvoiceHistoryApiAdapter
     private async Task<Invoice> SendInvoice(string organizationNumber, Invoice invoice, bool createRegistry)
     {
         // The header asks the receiving side to skip logging for this bulk import.
-        return await Client.Put(organizationNumber, invoice, new Dictionary<string, string> { { "X-Win-Ignore-Logging", "true" } }, null, false, createRegistry);
+        return await Client.Put(organizationNumber, invoice, new Dictionary<string, string> { { FlurlExtensions.IgnoreLoggingHeader, "true" } }, null, false, createRegistry);
     }
 
     private async Task<AttachmentMetaData?> RetrieveAttachment(AttachmentMetaData attachmentMetaData)

@@ -58,7 +58,7 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         private static DateTime? lastEstablishedConnection = null;
 
         protected abstract BearerTokenClient Client { get; }
-        protected static UrlPath ApiPath => UrlPath.Create().AddPath("api");
+        protected static UrlPath ApiPath => UrlPath.Create().AddPath(Endpoint.Path.Api);
 
         public async Task<bool> IsConnectionEstablished()
         {
@@ -76,7 +76,7 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
                 // request.
                 if (lastEstablishedConnection.HasValue && !lastEstablishedConnection.Value.AddMinutes(2).IsInPast()) return true;
 
-                var path = ApiPath.AddPath("static").AddPath("ping");
+                var path = ApiPath.AddPath(Endpoint.Path.Static).AddPath(Endpoint.Ping);
                 await Client.GetText(path);
                 // Stored as UTC; the freshness checks above compare it through IsInPast, so both
                 // sides must use the same clock basis.
@@ -96,8 +96,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         public async Task<bool> IsFeatureEnabled(FeatureFlagDTO.Feature feature, Dictionary<string, string> headers = null)
         {
             var path = ApiPath
-                .AddPath("featureflags")
-                .AddParam("query", $"name:{feature.EnumMember()}");
+                .AddPath(Endpoint.FeatureFlags)
+                .AddParam(Endpoint.Param.Query, $"name:{feature.EnumMember()}");
 
             var featureFlag = await GetJsonFetchAll<FeatureFlagDTO.FeatureFlag>(path, headers);
             // Reads only the first matching flag; a missing flag counts as disabled rather than
@@ -108,24 +108,24 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         public async Task<List<IntegrationConfigurationDTO.IntegrationConfiguration>> GetIntegrationConfigByCustomer(string orgNumber, string query = null)
         {
             var path = ApiPath
-                .AddPath("integrationconfigurations")
-                .AddPath("customers")
-                .AddParam("organizationNumbers", orgNumber)
-                .AddParamIf(!string.IsNullOrEmpty(query), "query", query)
+                .AddPath(Endpoint.IntegrationConfiguration)
+                .AddPath(Endpoint.Path.Customers)
+                .AddParam(Endpoint.Param.OrganizationNumbers, orgNumber)
+                .AddParamIf(!string.IsNullOrEmpty(query), Endpoint.Param.Query, query)
                 .Expand(ElbetraClientExpand.IntegrationConfigExpands);
 
             // This header is sent only for the customer-scoped lookup; the organization-scoped
             // variant below sends none.
-            return await GetJsonFetchAll<IntegrationConfigurationDTO.IntegrationConfiguration>(path, new() { { "X-Win-Ignore-Logging", "true" } });
+            return await GetJsonFetchAll<IntegrationConfigurationDTO.IntegrationConfiguration>(path, new() { { FlurlExtensions.IgnoreLoggingHeader, "true" } });
         }
 
         public async Task<List<IntegrationConfigurationDTO.IntegrationConfiguration>> GetIntegrationConfigByOrganization(string orgNumber, string query = null)
         {
             var path = ApiPath
-                .AddPath("integrationconfigurations")
-                .AddPath("organizations")
-                .AddParam("organizationNumbers", orgNumber)
-                .AddParamIf(!string.IsNullOrEmpty(query), "query", query)
+                .AddPath(Endpoint.IntegrationConfiguration)
+                .AddPath(Endpoint.Path.Organizations)
+                .AddParam(Endpoint.Param.OrganizationNumbers, orgNumber)
+                .AddParamIf(!string.IsNullOrEmpty(query), Endpoint.Param.Query, query)
                 .Expand(ElbetraClientExpand.IntegrationConfigExpands);
 
             return await GetJsonFetchAll<IntegrationConfigurationDTO.IntegrationConfiguration>(path);
@@ -134,8 +134,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         public async Task<List<CustomerDTO.Customer>> GetCustomers(string query = null, Dictionary<string, string> headers = null)
         {
             var path = ApiPath
-                .AddPath("customers")
-                .AddParamIf(!string.IsNullOrEmpty(query), "query", query);
+                .AddPath(Endpoint.Path.Customers)
+                .AddParamIf(!string.IsNullOrEmpty(query), Endpoint.Param.Query, query);
 
             return await GetJsonFetchAll<CustomerDTO.Customer>(path, headers);
         }
@@ -143,8 +143,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         public async Task<OrganizationDTO.Organization> GetOrganization(string orgNumber)
         {
             var path = ApiPath
-                .AddPath("organizations")
-                .AddParam("query", $"orgNumber:'{orgNumber}'");
+                .AddPath(Endpoint.Path.Organizations)
+                .AddParam(Endpoint.Param.Query, $"orgNumber:'{orgNumber}'");
 
             var page = await Client.GetJson<PageDTO.Page<OrganizationDTO.Organization>>(path);
             // Exactly one match is required: zero or several organizations with the number both
@@ -172,12 +172,12 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
 
             creationTypes ??= new List<CreationType>();
             var path = ApiPath
-                .AddPath("invoices")
-                .AddParam("organizationNumbers", organizationNumber)
-                .AddParam("page", page)
-                .AddParam("size", pageSize)
-                .AddParamIf(!string.IsNullOrEmpty(query), "query", query)
-                .AddParamIf(creationTypes.IsNotEmpty(), "creationTypes", string.Join(',', creationTypes.Select(ct => ct.EnumMember())))
+                .AddPath(Endpoint.Invoices)
+                .AddParam(Endpoint.Param.OrganizationNumbers, organizationNumber)
+                .AddParam(Endpoint.Param.Page, page)
+                .AddParam(Endpoint.Param.Size, pageSize)
+                .AddParamIf(!string.IsNullOrEmpty(query), Endpoint.Param.Query, query)
+                .AddParamIf(creationTypes.IsNotEmpty(), Endpoint.Param.CreationTypes, string.Join(',', creationTypes.Select(ct => ct.EnumMember())))
                 .Expand(expand ?? ElbetraClientExpand.InvoiceExpands);
 
             return await Client.GetJson<PageDTO.Page<Invoice>>(path);
@@ -194,7 +194,7 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         public async Task<UserDTO.User> GetUser(string authId)
         {
             var path = ApiPath
-                .AddPath("users")
+                .AddPath(Endpoint.Users)
                 .AddPath(authId);
             return await Client.GetJson<UserDTO.User>(path);
         }
@@ -202,9 +202,9 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         public async Task<List<DimensionDTO.DimensionType>> GetDimensionTypes(string organizationNumber, string query = null)
         {
             var path = ApiPath
-                .AddPath("dimensiontypes")
-                .AddParam("organizationNumbers", organizationNumber)
-                .AddParamIf(!string.IsNullOrEmpty(query), "query", query);
+                .AddPath(Endpoint.DimensionType)
+                .AddParam(Endpoint.Param.OrganizationNumbers, organizationNumber)
+                .AddParamIf(!string.IsNullOrEmpty(query), Endpoint.Param.Query, query);
 
             return await GetJsonFetchAll<DimensionDTO.DimensionType>(path);
         }
@@ -212,9 +212,9 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         public async Task<List<PurchaseOrderDTO.PurchaseOrder>> GetPurchaseOrders(string organizationNumber, string query = null)
         {
             var path = ApiPath
-                .AddPath("purchaseorders")
-                .AddParam("organizationNumbers", organizationNumber)
-                .AddParamIf(!string.IsNullOrEmpty(query), "query", query)
+                .AddPath(Endpoint.PurchaseOrder)
+                .AddParam(Endpoint.Param.OrganizationNumbers, organizationNumber)
+                .AddParamIf(!string.IsNullOrEmpty(query), Endpoint.Param.Query, query)
                 .Expand(ElbetraClientExpand.PurchaseOrderExpands);
 
             return await GetJsonFetchAll<PurchaseOrderDTO.PurchaseOrder>(path);
@@ -223,7 +223,7 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         public async Task<HashSet<UserDTO.User>> GetUsers(HashSet<string> authIds)
         {
             var path = ApiPath
-                .AddPath("users")
+                .AddPath(Endpoint.Users)
                 .AddPath("findAll")
                 .AddParam("authIds", authIds);
 
@@ -241,7 +241,7 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         private async Task<Token> GetToken(string key)
         {
             var path = ApiPath
-                .AddPath("tokens")
+                .AddPath(Endpoint.Tokens)
                 .AddPath(key);
 
             return await Client.GetJson<Token>(path);
@@ -254,8 +254,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (currencies.IsEmpty()) return;
 
             var path = ApiPath
-                .AddPath("currencies")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.Currency)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             await currencies.PaginateAsync(DefaultPageSize, (p, h) => Client.PutJson(path, p, h, settings));
         }
@@ -265,8 +265,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (accounts.IsEmpty()) return;
 
             var path = ApiPath
-                .AddPath("accounts")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.Account)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             await accounts.PaginateAsync(DefaultPageSize, (p, h) => Client.PutJson(path, p, h, settings));
         }
@@ -276,8 +276,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (inventory.IsEmpty()) return;
 
             var path = ApiPath
-                .AddPath("inventory")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.Inventory)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             await inventory.PaginateAsync(DefaultPageSize, (p, h) => Client.PutJson(path, p, h, settings));
         }
@@ -287,8 +287,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (suppliers.IsEmpty()) return;
 
             var path = ApiPath
-                .AddPath("suppliers")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.Supplier)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             await suppliers.PaginateAsync(DefaultPageSize, (p, h) => Client.PutJson(path, p, h, settings));
         }
@@ -298,8 +298,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (vatCodes.IsEmpty()) return;
 
             var path = ApiPath
-                .AddPath("vatcodes")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.VatCode)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             await vatCodes.PaginateAsync(DefaultPageSize, (p, h) => Client.PutJson(path, p, h, settings));
         }
@@ -309,8 +309,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (deferralCodes.IsEmpty()) return;
 
             var path = ApiPath
-                .AddPath("deferralcodes")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.DeferralCode)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             await deferralCodes.PaginateAsync(DefaultPageSize, (p, h) => Client.PutJson(path, p, h, settings));
         }
@@ -320,8 +320,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (dimensionTypes.IsEmpty()) return;
 
             var path = ApiPath
-                .AddPath("dimensiontypes")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.DimensionType)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             await dimensionTypes.PaginateAsync(DefaultPageSize, (p, h) => Client.PutJson(path, p, h, settings));
         }
@@ -331,10 +331,10 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (dimensionValues.IsEmpty()) return;
 
             var path = ApiPath
-                .AddPath("dimensiontypes")
+                .AddPath(Endpoint.DimensionType)
                 .AddPath(type)
-                .AddPath("dimensionvalues")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.DimensionValue)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             await dimensionValues.PaginateAsync(DefaultPageSize, (p, h) => Client.PutJson(path, p, h, settings));
         }
@@ -344,8 +344,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (projects.IsEmpty()) return;
 
             var path = ApiPath
-                .AddPath("projects")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.Project)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             await projects.PaginateAsync(DefaultPageSize, (p, h) => Client.PutJson(path, p, h, settings));
         }
@@ -355,10 +355,10 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (projectTasks.IsEmpty()) return;
 
             var path = ApiPath
-                .AddPath("projects")
+                .AddPath(Endpoint.Project)
                 .AddPath(project)
-                .AddPath("tasks")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.ProjectTask)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             await projectTasks.PaginateAsync(DefaultPageSize, (p, h) => Client.PutJson(path, p, h, settings));
         }
@@ -366,7 +366,7 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         public async Task Put(Token token)
         {
             var path = ApiPath
-                .AddPath("tokens");
+                .AddPath(Endpoint.Tokens);
 
             await Client.PutJson(path, token);
         }
@@ -376,9 +376,9 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (projectManagers.IsEmpty()) return;
 
             var path = ApiPath
-                .AddPath("projects")
-                .AddPath("projectmanager")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.Project)
+                .AddPath(Endpoint.ProjectManager)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             await projectManagers.PaginateAsync(DefaultPageSize, (p, h) => Client.PatchJson(path, p, h, settings));
         }
@@ -388,8 +388,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (periods.IsEmpty()) return;
 
             var path = ApiPath
-                .AddPath("periods")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.Period)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             await periods.PaginateAsync(DefaultPageSize, (p, h) => Client.PutJson(path, p, h, settings));
         }
@@ -401,15 +401,15 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (!rulesUpdate.OnlyRules)
             {
                 var rulesUpdatePath = ApiPath
-                    .AddPath("accountingrules/erp")
-                    .AddParam("organizationNumber", organizationNumber);
+                    .AddPath(Endpoint.AccountingRulesUpdate)
+                    .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
                 await Client.PutJson(rulesUpdatePath, rulesUpdate, settings: settings);
             }
 
             var rulesPath = ApiPath
-                .AddPath("accountingrules/erp/rules")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.AccountingRules)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             // Rules are always sent, in batches of 100, even when OnlyRules skips the ERP header
             // update above; an empty or null Rules list is passed straight to PaginateAsync.
@@ -421,8 +421,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (purchaseOrders.IsEmpty()) return;
 
             var path = ApiPath
-                .AddPath("purchaseorders")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.PurchaseOrder)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             // Purchase orders go in batches of 20 rather than DefaultPageSize, presumably because
             // each order carries nested lines that make a request much larger.
@@ -434,8 +434,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (uoms.IsEmpty()) return;
 
             var path = ApiPath
-                .AddPath("uoms")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.Uom)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             await uoms.PaginateAsync(DefaultPageSize, (p, h) => Client.PutJson(path, p, h, settings));
         }
@@ -443,8 +443,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         public async Task<IFlurlResponse> Put(IntegrationConfigurationDTO.IntegrationConfiguration integrationConfig, JsonSerializerSettings settings = null)
         {
             var path = ApiPath
-                .AddPath("integrationconfigurations")
-                .AddParam("organizationNumber", integrationConfig.Organization.OrganizationNumber)
+                .AddPath(Endpoint.IntegrationConfiguration)
+                .AddParam(Endpoint.Param.OrganizationNumber, integrationConfig.Organization.OrganizationNumber)
                 .AddParam("integration", integrationConfig.Integration.EnumMember());
 
             return await Client.PutJson(path, integrationConfig, settings: settings);
@@ -453,11 +453,11 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         public async Task<Invoice> Put(string organizationNumber, Invoice invoice, Dictionary<string, string> headers = null, JsonSerializerSettings settings = null, bool? dontRunJobParts = false, bool? createRegistry = false, bool? extractAttachments = true)
         {
             var path = ApiPath
-                .AddPath("invoices")
+                .AddPath(Endpoint.Invoices)
                 .AddParam("dontRunJobParts", dontRunJobParts)
                 .AddParam("createRegistry", createRegistry)
                 .AddParam("extractAttachments", extractAttachments)
-                .AddParam("organizationNumber", organizationNumber);
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             var result = await Client.PutJson(path, invoice, headers, settings);
 
@@ -473,8 +473,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             // repeated uploads without names do not share a file name.
             name ??= $"{Guid.NewGuid()}{MimeType.GetExtension(mimeType)}";
             var path = ApiPath
-                .AddPath("attachments")
-                .AddParam("organizationNumber", organizationNumber)
+                .AddPath(Endpoint.Attachments)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber)
                 .AddParam("internalInvoiceNumber", internalInvoiceNumber)
                 .AddParam("runJobParts", runJobParts)
                 .AddParam("extractUrl", extractUrl);
@@ -488,9 +488,9 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             if (receipts.IsEmpty()) return;
 
             var path = ApiPath
-                .AddPath("invoices")
-                .AddPath("receipts")
-                .AddParam("organizationNumber", organizationNumber);
+                .AddPath(Endpoint.Invoices)
+                .AddPath(Endpoint.Receipts)
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             await receipts.PaginateAsync(DefaultPageSize, (p, h) => Client.PostJson(path, p, h));
         }
@@ -501,11 +501,11 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         public async Task Post(string organizationNumber, string internalInvoiceNumber, string translation, params string[] parameters)
         {
             var path = ApiPath
-                .AddPath("invoices")
+                .AddPath(Endpoint.Invoices)
                 .AddPath(internalInvoiceNumber)
-                .AddPath("invoicelogs")
+                .AddPath(Endpoint.InvoiceLogs)
                 .AddPath(translation)
-                .AddParam("organizationNumber", organizationNumber);
+                .AddParam(Endpoint.Param.OrganizationNumber, organizationNumber);
 
             await Client.PostJson(path, parameters);
         }
@@ -517,7 +517,7 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         public Task Post(Notification notification)
         {
             var path = ApiPath
-                .AddPath("notifications/emit");
+                .AddPath(Endpoint.Notifications);
 
             return Client.PostJson(path, notification);
         }
@@ -525,7 +525,7 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
         public async Task Delete(string orgExternalId, Integration.IntegrationName integrationName)
         {
             var path = ApiPath
-                .AddPath("tokens")
+                .AddPath(Endpoint.Tokens)
                 .AddPath(TokenUtil.GetTokenKeyword(orgExternalId, integrationName));
 
             await Client.Delete(path);
@@ -545,8 +545,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             // one, overwriting the page and size query parameters on each request and
             // concatenating every page's Content into one list.
             return Client.GetJsonFetchAll<PageDTO.Page<T>, T>(path, page => !page.LastPage, (request, info) => request
-                    .SetQueryParam("page", info.page)
-                    .SetQueryParam("size", info.pageSize),
+                    .SetQueryParam(Endpoint.Param.Page, info.page)
+                    .SetQueryParam(Endpoint.Param.Size, info.pageSize),
                 page => page.Content, headers);
         }
     }
