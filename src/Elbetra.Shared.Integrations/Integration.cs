@@ -526,7 +526,7 @@ public class Integration {
         // Every entry needs at least one part, which is why the invoice-history and contract
         // entries each list a single part even when they have no features.
         if (parts.Count is <= 0) throw new ArgumentException("Integration must have at least one part", nameof(parts));
-        Parts = parts!;
+        Parts = parts;
         Features = features;
         OptInFeatures = optInFeatures;
         InvoiceImportOptions = invoiceImportOptions;

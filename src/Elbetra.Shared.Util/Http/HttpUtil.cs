@@ -3,7 +3,6 @@ using Flurl.Util;
 using Polly;
 using Polly.Retry;
 using System.Net;
-using System.Net.Http.Headers;
 
 namespace Elbetra.Shared.Util.Http;
 
@@ -74,9 +73,7 @@ public static class HttpUtil
     /// <returns></returns>
     public static string? TryGetContentTypeFromHeaders(HttpResponseMessage resp)
     {
-        MediaTypeHeaderValue? contentType = resp.Content.Headers.ContentType;
-        var mime = contentType?.MediaType;
-        return mime;
+        return resp.Content.Headers.ContentType?.MediaType;
     }
 
     /// <summary>

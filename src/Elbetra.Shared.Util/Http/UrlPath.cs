@@ -36,11 +36,11 @@ public class UrlPath
     /// <returns>A new <see cref="UrlPath"/> instance initialized with the provided path segments.</returns>
     public static UrlPath Create(params object[] path)
     {
-        var hdrs = new UrlPath();
+        var urlPath = new UrlPath();
         // The null check keeps Create() safe when null is passed as the params array.
         if (path?.Length > 0)
-            hdrs.AddPath(path);
-        return hdrs;
+            urlPath.AddPath(path);
+        return urlPath;
     }
 
     /// <summary>
@@ -127,10 +127,10 @@ public class UrlPath
         // Segments, keys and values are joined as given with no URL encoding, so callers must pass
         // already-safe text.
         var segments = string.Join("/", this.Segments);
-        var headers = string.Join("&", this.Query.Select(q => q.Key + "=" + q.Value));
+        var query = string.Join("&", this.Query.Select(q => q.Key + "=" + q.Value));
         var expands = string.Join(",", this.Expands);
         // The "?" and "&expand=" are always emitted, even with no query or expands, e.g.
         // Create("a", 1) gives "a/1?&expand=".
-        return $"{segments}?{headers}&expand={expands}";
+        return $"{segments}?{query}&expand={expands}";
     }
 }

@@ -182,7 +182,7 @@ public abstract class AccountingRuleFactory<
         _ => null
       },
       RegisterType = ruleType,
-      RegisterExternalId = ruleTypeExternalId ?? default
+      RegisterExternalId = ruleTypeExternalId
     };
     
     return registryRule;
@@ -213,7 +213,7 @@ public abstract class AccountingRuleFactory<
       Operation = Operation.Some,
       Value = group.Select(entity => triggerValueFunc!(entity)).NotNull(),
       RegisterType = triggerType,
-      RegisterExternalId = triggerTypeExternalId ?? default
+      RegisterExternalId = triggerTypeExternalId
     };
     
     var rule = new AccountingRule {

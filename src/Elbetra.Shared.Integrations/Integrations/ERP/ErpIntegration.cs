@@ -144,7 +144,7 @@ public abstract class ErpIntegration<T>(ILogger<ErpIntegration<T>> logger, T api
                     foreach (var project in projectTasks.Select(t => t.Project.ExternalId).Distinct()) {
                         ArgumentNullException.ThrowIfNull(project, "Project Task must have a Project");
                         var tasks = projectTasks.FindAll(task => task.Project.ExternalId.Equals(project));
-                        Logger.LogInformation("Found {TaskCount} tasks for project {Project}", tasks.Count, project as string);
+                        Logger.LogInformation("Found {TaskCount} tasks for project {Project}", tasks.Count, project);
                         await SendProjectTasks(orgNumber, project, tasks);
                     }
                 }
@@ -253,8 +253,7 @@ public abstract class ErpIntegration<T>(ILogger<ErpIntegration<T>> logger, T api
 
                     // The invoice is voided in the source system after it and its attachments have
                     // been pushed. The receipt is not used.
-                    var receipt = await VoidInvoice(savedInvoice);
-                    var _ = receipt;
+                    await VoidInvoice(savedInvoice);
 
                     // Source attachments are deleted only after the void step. If anything earlier
                     // in this invoice throws, the attachments stay in place, and so does each one

@@ -92,9 +92,7 @@ public class AzureBlobClient(ILogger<AzureBlobClient> logger, IConfiguration con
 		// Links are read-only whatever the caller intends.
 		sasBuilder.SetPermissions(BlobSasPermissions.Read);
 
-		var sasUri = blobClient.GenerateSasUri(sasBuilder);
-
-		return sasUri;
+		return blobClient.GenerateSasUri(sasBuilder);
 	}
 
 	/// <summary>

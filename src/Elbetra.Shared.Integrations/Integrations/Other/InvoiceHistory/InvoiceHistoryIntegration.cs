@@ -169,9 +169,7 @@ public class InvoiceHistoryIntegration : IntegrationJob<InvoiceHistoryApiAdapter
 
     private async Task<List<Invoice>> RetrieveInvoices()
     {
-        List<Invoice> invoices = await Api.GetHistoryInvoices();
-        
-        return invoices;   
+        return await Api.GetHistoryInvoices();
     }
 
     private async Task<Invoice> SendInvoice(string organizationNumber, Invoice invoice, bool createRegistry)

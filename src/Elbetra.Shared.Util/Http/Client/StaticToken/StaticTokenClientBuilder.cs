@@ -1,5 +1,4 @@
 using System;
-using Elbetra.Shared.Util.Http.Client.StaticToken;
 
 namespace Elbetra.Shared.Util.Http.Client.StaticToken;
 

@@ -1,5 +1,7 @@
+using System.ComponentModel;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
+using Elbetra.Shared.Util.Converters;
 // ReSharper disable InconsistentNaming
 
 namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.Integration;
@@ -8,8 +10,8 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.Integration;
 /// Each EnumMember string below is the JSON text for its value, so renaming one changes the wire
 /// format. The converter is handed Unknown as its fallback value.
 /// </summary>
-[JsonConverter(typeof(global::Elbetra.Shared.Util.Converters.SafeEnumConverter), IntegrationName.Unknown)]
-[System.ComponentModel.TypeConverter(typeof(global::Elbetra.Shared.Util.Converters.EnumTypeConverter<IntegrationName>))]
+[JsonConverter(typeof(SafeEnumConverter), IntegrationName.Unknown)]
+[TypeConverter(typeof(EnumTypeConverter<IntegrationName>))]
 public enum IntegrationName
 {
     /// <summary>

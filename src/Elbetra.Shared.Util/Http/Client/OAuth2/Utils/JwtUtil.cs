@@ -16,8 +16,8 @@ public static class JwtUtil {
         if(string.IsNullOrEmpty(token))
             return false;
         
-        var decodedString = DefaultBuilder().Decode<JwtToken>(token);
-        return !decodedString.IsExpired();
+        var decodedToken = DefaultBuilder().Decode<JwtToken>(token);
+        return !decodedToken.IsExpired();
     }
     
     /// <summary>
@@ -27,8 +27,8 @@ public static class JwtUtil {
         if (string.IsNullOrEmpty(token))
             throw new Exception("Token is null or empty");
         
-        var decodedString = DefaultBuilder().Decode<dynamic>(token);
-        return (T)decodedString[claim];
+        var claims = DefaultBuilder().Decode<dynamic>(token);
+        return (T)claims[claim];
     }
 
     private static JwtBuilder DefaultBuilder() => JwtBuilder.Create()

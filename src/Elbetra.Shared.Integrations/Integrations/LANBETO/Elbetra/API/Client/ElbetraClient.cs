@@ -462,9 +462,7 @@ namespace Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.Client
             var result = await Client.PutJson(path, invoice, headers, settings);
 
             // Returns the invoice as the server saved it, which may differ from the one sent.
-            var savedInvoice = await result.GetJsonAsync<Invoice>();
-
-            return savedInvoice;
+            return await result.GetJsonAsync<Invoice>();
         }
 
         public async Task<Attachment> Post(string organizationNumber, string internalInvoiceNumber, Stream data, string name, string mimeType, bool? runJobParts = true, bool? extractUrl = false)

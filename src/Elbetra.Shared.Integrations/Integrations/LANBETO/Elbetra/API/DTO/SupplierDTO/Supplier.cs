@@ -41,7 +41,7 @@ public class Supplier : ExternalEntity
     [JsonProperty("prelCostAccount")] public Account? PrelCostAccount { get; set; }
     [JsonProperty("prelDebtAccount")] public Account? PrelDebtAccount { get; set; }
     [JsonProperty("bankAccounts")] public List<SupplierBankAccount>? SupplierBankAccounts { get; set; }
-    [JsonProperty("erpTags")] public List<global::Elbetra.Shared.Integrations.Integrations.LANBETO.Elbetra.API.DTO.TagDTO.Tag>? ErpTags { get; set; }
+    [JsonProperty("erpTags")] public List<TagDTO.Tag>? ErpTags { get; set; }
     
     /// <summary>
     /// Returns false when the key is missing, its value is null or it cannot be converted to T.
